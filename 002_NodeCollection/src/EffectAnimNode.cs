@@ -323,11 +323,11 @@ namespace NodeCollection
                         toPos.y += Collection.RefRootBip01.transform.position.y;
                         toPos += Collection.RefObjectNode.transform.position;
                         toPos.y -= Collection.RefObjectNode.transform.position.y;
+                        // Unlike the editor path, this scales the parent, which is the collection,
+                        // rather than this node; first, so that it does not move the position set below.
+                        this.transform.parent.transform.localScale = Collection.RefObjectNode.transform.localScale;
                         this.transform.position = toPos;
                         this.transform.rotation = Collection.RefObjectNode.transform.rotation;
-                        // Unlike the editor path, this scales the parent, which is the collection,
-                        // rather than this node.
-                        this.transform.parent.transform.localScale = Collection.RefObjectNode.transform.localScale;
                     }
                 }
             }
