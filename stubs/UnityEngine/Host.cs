@@ -64,12 +64,12 @@ namespace UnityEngine
 			frameCount++;
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
-			foreach (var behaviour in Live().Where(b => !b.started).ToList())
+			foreach (var behaviour in Live<Behaviour>().Where(b => !b.started).ToList())
 			{
 				behaviour.started = true;
 				Send(behaviour, "Start");
 			}
-			foreach (var behaviour in Live().ToList())
+			foreach (var behaviour in Live<Behaviour>().ToList())
 				if (behaviour.enabled && behaviour.gameObject.activeInHierarchy)
 					Send(behaviour, "Update");
 			foreach (var routine in routines.ToList().Where(r => routines.Contains(r) && r.frame < frameCount && Time.time >= r.until))
@@ -82,8 +82,9 @@ namespace UnityEngine
 			doomed.Clear();
 		}
 
-		static IEnumerable<Behaviour> Live() =>
-			objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Behaviour>()).Where(b => b.enabled);
+		/// <summary>The enabled behaviours of that type on active objects.</summary>
+		internal static IEnumerable<T> Live<T>() where T : Behaviour =>
+			objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).Where(b => b.enabled);
 
 		/// <summary>Awake, once, on each component of an active object and its active descendants.</summary>
 		internal static void Awaken(GameObject go)

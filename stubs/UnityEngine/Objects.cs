@@ -146,8 +146,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>The enabled cameras on active objects.</summary>
-		public static Camera[] allCameras =>
-			Host.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Camera>()).Where(c => c.enabled).ToArray();
+		public static Camera[] allCameras => Host.Live<Camera>().ToArray();
 
 		/// <summary>The first enabled camera tagged "MainCamera", else null.</summary>
 		public static Camera main => allCameras.FirstOrDefault(c => c.gameObject.tag == "MainCamera");
