@@ -419,7 +419,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void CameraNode_WithoutTheMainCamera_DoesNothing()
+	public void CameraNode_WithoutTheMainCameraOrACharacter_DoesNothing()
 	{
 		var collection = Collection();
 		var node = Obj("Camera Node", collection.gameObject).AddComponent<CameraAnimNode>();
@@ -429,6 +429,16 @@ public class JobTests
 		Begin(collection, character);
 		Host.Frame(0.1f);
 		Near(V(0, 0, 0), node.transform.position);
+		Assert.True(own.enabled);
+
+		Host.Start();
+		var main = NewCamera("Main", "MainCamera");
+		collection = Collection();
+		node = Obj("Camera Node", collection.gameObject).AddComponent<CameraAnimNode>();
+		own = NewCamera("Own", parent: node.gameObject);
+		Begin(collection, null);
+		Host.Frame(0.1f);
+		Assert.True(main.enabled);
 		Assert.True(own.enabled);
 	}
 

@@ -123,7 +123,7 @@ namespace NodeCollection
             {
                 RefRootBip01 = tranForm.transform.Find("Bip01");
             }
-            if (RefRootBip01 == null) {
+            if (tranForm == null || RefRootBip01 == null) {
                 tranForm =  FindFirstByName(obj, "Bip01");
                 if (tranForm != null)
                 {

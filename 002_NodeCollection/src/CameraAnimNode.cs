@@ -59,8 +59,9 @@ namespace NodeCollection
         public override void OnUpdate()
         {
             base.OnUpdate();
-            // Start may not have found either camera; without both the node does nothing.
-            if (MainCamera == null || mCamera == null) {
+            // Start may not have found either camera, and BeginAnim may have had no character;
+            // without both cameras and the reference object the node does nothing.
+            if (MainCamera == null || mCamera == null || Collection.RefObjectNode == null) {
                 return;
             }
             
