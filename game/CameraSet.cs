@@ -44,9 +44,8 @@ public class CameraSet
 		{
 			switch(i)
 			{
-			// Cases 5 and 12 match the ui and monster constants; change them together.
-			case 5:
-			case 12:
+			case ui:
+			case monster:
 				cameraDist[i] = 0f;
 				break;
 			default:
@@ -64,8 +63,8 @@ public class CameraSet
 		{
 			switch(i)
 			{
-			case 5:
-			case 12:
+			case ui:
+			case monster:
 				cameraDist[i] = 0f;
 				break;
 			default:
