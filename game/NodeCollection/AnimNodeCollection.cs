@@ -115,19 +115,19 @@ namespace NodeCollection
 		/// </summary>
 		public void UpdateRootBip01(GameObject obj)
 		{
-            var tranForm = FindFirstByName(obj, "DM_ROOT");
-            if (tranForm == null) {
-                tranForm = FindFirstByName(obj, "DM_FOOT_CENTER");
+            var rootNode = FindFirstByName(obj, "DM_ROOT");
+            if (rootNode == null) {
+                rootNode = FindFirstByName(obj, "DM_FOOT_CENTER");
             }
-            if (tranForm != null)
+            if (rootNode != null)
             {
-                RefRootBip01 = tranForm.transform.Find("Bip01");
+                RefRootBip01 = rootNode.transform.Find("Bip01");
             }
-            if (tranForm == null || RefRootBip01 == null) {
-                tranForm =  FindFirstByName(obj, "Bip01");
-                if (tranForm != null)
+            if (rootNode == null || RefRootBip01 == null) {
+                rootNode =  FindFirstByName(obj, "Bip01");
+                if (rootNode != null)
                 {
-                    RefRootBip01 = tranForm.transform;
+                    RefRootBip01 = rootNode.transform;
                 }
             }
 		}
