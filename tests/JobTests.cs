@@ -1,4 +1,4 @@
-// One test a job of ../shared/jobs.md (J1-J20), then the rules the jobs rest on. The tests share the
+// One test a job, then the rules the jobs rest on. The tests share the
 // stand-in engine's one scene, so they run one at a time, each in a new run of the host.
 using System;
 using System.Collections.Generic;
@@ -70,7 +70,7 @@ public class JobTests
 	static void Begin(AnimNodeCollection collection, GameObject character, Dictionary<string, Transform> transMap = null) =>
 		collection.BeginAnim(character, transMap ?? new Dictionary<string, Transform>());
 
-	/// <summary>The J14 example: bone (3,2,0), root bone (1,0,0), character (10,5,0) of scale 2.</summary>
+	/// <summary>The bone socket example: bone (3,2,0), root bone (1,0,0), character (10,5,0) of scale 2.</summary>
 	static EffectAnimNode BoneSocketExample()
 	{
 		var collection = Collection();
@@ -96,7 +96,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J1_ResetMainCamera_SetsTheCullTableOnTheMainCamera()
+	public void ResetMainCamera_SetsTheCullTableOnTheMainCamera()
 	{
 		CameraSet.Instance.ResetMainCamera();
 		var main = NewCamera("Main", "MainCamera");
@@ -105,7 +105,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J2_RestOtherCameras_SkipsTheMainAndTheUiLayerCameras()
+	public void RestOtherCameras_SkipsTheMainAndTheUiLayerCameras()
 	{
 		var main = NewCamera("Main", "MainCamera");
 		var other = NewCamera("Other");
@@ -118,7 +118,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J3_EffectRoot_IsCreatedOnceAndFoundAgainAfterItIsDestroyed()
+	public void EffectRoot_IsCreatedOnceAndFoundAgainAfterItIsDestroyed()
 	{
 		var root = AnimNodeCollection.EffectRoot;
 		Assert.Equal("EffectRoot", root.tag);
@@ -130,7 +130,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J4_HierarchyLookups()
+	public void HierarchyLookups()
 	{
 		var a = Obj("A");
 		var deep = Obj("T", Obj("B", a));
@@ -145,7 +145,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J5_BeginAnim_BindsTheCharacterAndBeginsEachNode()
+	public void BeginAnim_BindsTheCharacterAndBeginsEachNode()
 	{
 		var character = Character(V(0, 0, 0), V(0, 1, 0), V(1, 1, 0));
 		var parent = Obj("Parent");
@@ -181,7 +181,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J6_Update_SamplesTheClipBeforeTheNodes_UnlessBlocked()
+	public void Update_SamplesTheClipBeforeTheNodes_UnlessBlocked()
 	{
 		var character = Character(V(0, 0, 0), V(0, 1, 0), V(0, 1, 0));
 		var collection = Collection();
@@ -197,7 +197,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J7_Awake_HidesTheReferenceObjectWhenPlaying_ShowsItInEditMode()
+	public void Awake_HidesTheReferenceObjectWhenPlaying_ShowsItInEditMode()
 	{
 		foreach (var playing in new[] { true, false })
 		{
@@ -212,7 +212,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J8_GetMaxPlayingTime_IsTheLongestOfTheClipAndTheNodes()
+	public void GetMaxPlayingTime_IsTheLongestOfTheClipAndTheNodes()
 	{
 		var collection = Collection();
 		Assert.Equal(0, collection.GetMaxPlayingTime());
@@ -225,7 +225,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J9_MakeUniqueName_TakesTheFirstFreeSuffix()
+	public void MakeUniqueName_TakesTheFirstFreeSuffix()
 	{
 		var collection = Collection();
 		Obj("fx", collection.gameObject);
@@ -239,7 +239,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J10_DestroyEffect_DetachesAndHidesAtOnce_DestroysAtTheEndOfTheFrame()
+	public void DestroyEffect_DetachesAndHidesAtOnce_DestroysAtTheEndOfTheFrame()
 	{
 		var collection = Collection();
 		collection.transform.parent = Obj("Root").transform;
@@ -252,7 +252,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J11_GenericAnimNode_SamplesItsClipOnItsNode()
+	public void GenericAnimNode_SamplesItsClipOnItsNode()
 	{
 		var collection = Collection();
 		var node = Obj("Node", collection.gameObject).AddComponent<GenericAnimNode>();
@@ -266,7 +266,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J12_EffectsBelowTheQuality_AreDeactivatedAtBeginAndAtUpdate()
+	public void EffectsBelowTheQuality_AreDeactivatedAtBeginAndAtUpdate()
 	{
 		var collection = Collection();
 		var necessary = Effect(collection, Binding.BT_Ground);
@@ -296,7 +296,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J13_OnBegin_BindsTheBoneFromTheMapElseThePath_AndLogsAMissingCurAimTran()
+	public void OnBegin_BindsTheBoneFromTheMapElseThePath_AndLogsAMissingCurAimTran()
 	{
 		var character = Character(V(0, 0, 0), V(0, 1, 0), V(1, 1, 0));
 		var collection = Collection();
@@ -316,7 +316,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J14_BoneSocket_MovesTheBoneOffsetToTheCharacter_InAGameBuild()
+	public void BoneSocket_MovesTheBoneOffsetToTheCharacter_InAGameBuild()
 	{
 		var effect = BoneSocketExample();
 		Host.Frame(0.1f);
@@ -363,7 +363,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J15_EditorPlacement_ScalesTheNode_AndInAnimationModeTakesLocalOffsets()
+	public void EditorPlacement_ScalesTheNode_AndInAnimationModeTakesLocalOffsets()
 	{
 		Host.Start(editor: true);
 		var socket = BoneSocketExample();
@@ -383,7 +383,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J16_TargetNodeName_FindsTheBoneByNameAtAwake()
+	public void TargetNodeName_FindsTheBoneByNameAtAwake()
 	{
 		var character = Character(V(0, 0, 0), V(0, 1, 0), V(1, 1, 0));
 		var collection = Collection();
@@ -397,7 +397,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J17_CameraNode_FollowsTheCharacterAndSwitchesCameras()
+	public void CameraNode_FollowsTheCharacterAndSwitchesCameras()
 	{
 		var main = NewCamera("Main", "MainCamera");
 		var collection = Collection();
@@ -443,7 +443,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J18_OnPreUpdate_SmoothsTheMainCameraTowardTheNodeFor23Seconds()
+	public void OnPreUpdate_SmoothsTheMainCameraTowardTheNodeFor23Seconds()
 	{
 		var main = NewCamera("Main", "MainCamera");
 		var collection = Collection();
@@ -465,7 +465,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J19_Manager_IsFoundByName_ElseCreatedAndKeptAcrossScenes()
+	public void Manager_IsFoundByName_ElseCreatedAndKeptAcrossScenes()
 	{
 		var manager = NodeCollectionManager.instance;
 		Assert.Same(GameObject.Find("NodeCollectionManager"), manager.gameObject);
@@ -478,7 +478,7 @@ public class JobTests
 	}
 
 	[Fact]
-	public void J20_EditorManager_UpdatesOnlyTheSelectedCollectionInAnimationMode()
+	public void EditorManager_UpdatesOnlyTheSelectedCollectionInAnimationMode()
 	{
 		Host.Start(editor: true, playing: false);
 		var (selected, other) = (BoneSocketExample(), BoneSocketExample());
